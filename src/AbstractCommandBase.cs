@@ -326,9 +326,9 @@ namespace RALMEDEX.DASLib.Command
 		protected virtual CommandReceiveAction WholePackagePost()
 		{
             CommandStatus SimpleStatus = CommandStatus.Success;
-			// Any status other than StatusOK is reported to the caller as a plain Failure; the
+			// Any status other than StatusNoError is reported to the caller as a plain Failure; the
 			// detailed code only goes to the log.
-			if (baseResponse.Status != CommandPacketBase.CommandStatus.StatusOK)
+			if (baseResponse.Status != CommandPacketBase.CommandStatus.StatusNoError)
 			{
                 Int32 numeric_status = (Int32)baseResponse.Status;
                 // StatusLabels is indexed by the numeric status, so every status value must have
@@ -640,8 +640,8 @@ namespace RALMEDEX.DASLib.Command
 						LogCommand(false);
 						throw new Exception(MakeLogString("SyncExecute: ReceiveOK but response==null!"));
 					}
-					// StatusAttributeNotRegistered is accepted as success alongside StatusOK.
-					if ((this.baseResponse.Status != CommandPacketBase.CommandStatus.StatusOK) &&
+					// StatusAttributeNotRegistered is accepted as success alongside StatusNoError.
+					if ((this.baseResponse.Status != CommandPacketBase.CommandStatus.StatusNoError) &&
 						(this.baseResponse.Status != CommandPacketBase.CommandStatus.StatusAttributeNotRegistered))
 					{
 						string msg = this.MakeLogString("SyncExecute: response.Status = "
@@ -844,7 +844,7 @@ namespace RALMEDEX.DASLib.Command
 		{
 			// Base response log marks any missing or non-OK response; overrides that add fields
 			// should keep this check.
-			if ((baseResponse == null) || (baseResponse.Status != CommandPacketBase.CommandStatus.StatusOK))
+			if ((baseResponse == null) || (baseResponse.Status != CommandPacketBase.CommandStatus.StatusNoError))
 			{
 				lines.Add(new List<string> { String.Format("XXXXX ERROR XXXXX {0}",
 						(baseResponse == null) ? "NULL" : baseResponse.Status.ToString()) });

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using RALMEDEX.Common.Utilities.Logging;
+using RALMEDEX.Utilities.Logging;
 using RALMEDEX.DASLib.DASResource;
 
 using static System.DateTime;
@@ -180,6 +180,14 @@ namespace RALMEDEX.DASLib.Command
             OK,
             TooShort,
             Unknown
+        }
+
+        /// <summary>
+        /// The header's one-byte packet type; a concrete packet maps its byte to a value in
+        /// ConvertByteToCommandType.
+        /// </summary>
+        public enum CommandType : byte
+        {
         }
 
 		/// <summary>

@@ -1,8 +1,7 @@
 using RALMEDEX.Common.Interface.DASFactory;
-using RALMEDEX.Common.Utilities.Logging;
-using RALMEDEX.DASLib.Command.Slice;
+using RALMEDEX.Utilities.Logging;
 using RALMEDEX.DASLib.Communication;
-using static RALMEDEX.Common.Utilities.Logging.APILogger;
+using static RALMEDEX.Utilities.Logging.APILogger;
 using RALMEDEX.DASLib.HardwareInterface;
 
 namespace RALMEDEX.DASLib.Command

@@ -120,7 +120,7 @@ namespace RALMEDEX.DASLib.Command
             this.HeaderCRC = 0xffff;
             HeaderCRC = Utility.Utility.Math_DoCRCCCITTStep((UInt16)MAGIC_BYTE, HeaderCRC);
 
-            HeaderCRC = Utility.Utility.Math_DoCRCCCITTStep((UInt16)Type, HeaderCRC);
+            HeaderCRC = Utility.Utility.Math_DoCRCCCITTStep((UInt16)(Byte)Type, HeaderCRC);
             HeaderCRC = Utility.Utility.Math_DoCRCCCITTStep((UInt16)GetCommand(), HeaderCRC);
             HeaderCRC = Utility.Utility.Math_DoCRCCCITTStep((UInt16)Status, HeaderCRC);
             HeaderCRC = Utility.Utility.Math_DoCRCCCITTStep((UInt16)DeviceGroup, HeaderCRC);
@@ -448,11 +448,5 @@ namespace RALMEDEX.DASLib.Command
         /// </summary>
         void Execute(CommandCallback Callback, object CallbackObject); 
         void SyncExecute();
-    }
-
-    public interface ICommandReport
-    {
-        object CallbackObject { get; set; }
-        CommandStatus Status { get; set; }
     }
 }
