@@ -656,7 +656,7 @@ namespace RALMEDEX.DASLib.Command
 							|| this.baseResponse.Status == CommandPacketBase.CommandStatus.StatusInvalidCommand
 							|| this.baseResponse.Status == CommandPacketBase.CommandStatus.StatusInvalidCommandType)
 						{
-							new NotImplementedException(msg);
+							throw new NotImplementedException(msg);
 						}
 						// The raw status is attached in the exception's Data under "Status" so
 						// callers can branch on it.
