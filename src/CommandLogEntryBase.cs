@@ -16,7 +16,7 @@ namespace RALMEDEX.DASLib.Command
 			sb = new StringBuilder();
 			command = _command;
 			// Each entry opens with a header line built from the packet's sequence number.
-			sb.AppendFormat("=== {0} ==={1}", _command.SequenceNumber.ToString("08d"), Environment.NewLine);
+			sb.AppendFormat("=== {0} ==={1}", _command.SequenceNumber.ToString("D8"), Environment.NewLine);
 		}
 
 		public void TagCommonCommandData(String CommandName)
