@@ -46,10 +46,5 @@ namespace RALMEDEX.DASLib.Utility
 				return all;
 			}
 		}
-
-		public override string ToString()
-		{
-			return name;
-		}
 	}
 }
