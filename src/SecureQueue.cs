@@ -10,13 +10,13 @@ namespace RALMEDEX.DASLib.Utility
 	public class SecureQueue<T>
 	{
 		private readonly List<T> items;
-		private readonly string name;
 		private readonly ManualResetEvent dataAvailable = new ManualResetEvent(false);
 
+		/// <param name="initialCapacity">room reserved for items</param>
+		/// <param name="name">the caller's label for the queue; nothing reads it</param>
 		public SecureQueue(int initialCapacity, string name)
 		{
 			items = new List<T>(initialCapacity);
-			this.name = name;
 		}
 
 		/// <summary> appends data behind what is queued </summary>
