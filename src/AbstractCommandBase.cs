@@ -799,10 +799,10 @@ namespace RALMEDEX.DASLib.Command
                 // the user callback.
                 recorder.Execute(commandBytes, ExecuteCallback, null, IO_Timeout);
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 				recorder.ExecuteIsBusy = false;
-				throw ex;
+				throw;
 			}
 			return;
 		}

@@ -169,6 +169,14 @@ namespace RALMEDEX.DASLib.Tests
 			Assert.Throws<Exception>(() => Command(recorder).Execute(callback, null));
 			Assert.False(recorder.ExecuteIsBusy);
 
+			// a failure while the packet is built reaches the caller with the stack trace of its origin
+			recorder = Recorder();
+			TestCommand untyped = Command(recorder);
+			untyped.Packet.Type = null;
+			NullReferenceException unboxing = Assert.Throws<NullReferenceException>(() => untyped.Execute(callback, null));
+			Assert.Contains(nameof(SliceCommandPacketBase.ComputeCRCs), unboxing.StackTrace);
+			Assert.False(recorder.ExecuteIsBusy);
+
 			recorder = Recorder();
 			recorder.ReplyStatus = CommandPacketBase.CommandStatus.StatusInvalidParameter;
 			Assert.Equal(CommandStatus.Failure, RunAsync(Command(recorder)).Status);
