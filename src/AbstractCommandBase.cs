@@ -586,8 +586,11 @@ namespace RALMEDEX.DASLib.Command
 
 				IsSynchronous = true;
 				// Reset before sending so a signal left from an earlier run cannot end this wait
-				// at once.
+				// at once. A reply, or part of one, left from an earlier run is dropped for the
+				// same reason.
 				SyncEvent.Reset();
+				baseResponse = null;
+				DequeueData(true);
 
 				ExecuteTime = DateTime.Now;
                 recorder.Execute(commandBytes, ExecuteCallback, null, IO_Timeout);
@@ -790,6 +793,8 @@ namespace RALMEDEX.DASLib.Command
 				UserCallbackData = cbData;
 
 				IsSynchronous = false;
+				// Part of a reply left from an earlier run is dropped, so it is not joined to this one.
+				DequeueData(true);
 
 				LogCommand(true);
 

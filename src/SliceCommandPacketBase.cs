@@ -64,9 +64,9 @@ namespace RALMEDEX.DASLib.Command
                     Status = (CommandPacketBase.CommandStatus)Bytes[StatusPosition];
                     DeviceGroup = Bytes[DeviceGroupPosition];
                     DeviceID = Bytes[DeviceIDPosition];
-                    ParameterLength = (UInt16)((UInt16)Bytes[ParameterLengthPosition] | ((UInt16)Bytes[ParameterLengthPosition + 1] << 8));
-                    SequenceNumber = (UInt16)((UInt16)Bytes[SequenceNumberPosition] | ((UInt16)Bytes[SequenceNumberPosition + 1] << 8));
-                    HeaderCRC = (UInt16)((UInt16)Bytes[HeaderCRCPosition] | ((UInt16)Bytes[HeaderCRCPosition + 1] << 8));
+                    ParameterLength = (UInt16)(((UInt16)Bytes[ParameterLengthPosition] << 8) | (UInt16)Bytes[ParameterLengthPosition + 1]);
+                    SequenceNumber = (UInt16)(((UInt16)Bytes[SequenceNumberPosition] << 8) | (UInt16)Bytes[SequenceNumberPosition + 1]);
+                    HeaderCRC = (UInt16)(((UInt16)Bytes[HeaderCRCPosition] << 8) | (UInt16)Bytes[HeaderCRCPosition + 1]);
                     // This is sized from the declared header length even when the buffer turns out
                     // too short to fill it.
                     Parameter = new Byte[ParameterLength];
@@ -78,7 +78,7 @@ namespace RALMEDEX.DASLib.Command
                         // Byte 14 is where the payload begins: 12 header bytes, then the 2-byte
                         // payload checksum at 12 and 13.
                         Buffer.BlockCopy(Bytes, 14, Parameter, 0, ParameterLength);
-                        ParameterCRC = (UInt16)((UInt16)Bytes[HEADER_SIZE_BYTES] | ((UInt16)Bytes[HEADER_SIZE_BYTES + 1] << 8));
+                        ParameterCRC = (UInt16)(((UInt16)Bytes[HEADER_SIZE_BYTES] << 8) | (UInt16)Bytes[HEADER_SIZE_BYTES + 1]);
                     }
                 }
             }
@@ -97,7 +97,7 @@ namespace RALMEDEX.DASLib.Command
             CommandPacketBase.CommandStatus status = (CommandPacketBase.CommandStatus)Bytes[3];
             Byte deviceGroup = Bytes[4];
             Byte deviceID = Bytes[5];
-            UInt16 parameterLength = (UInt16)((UInt16)Bytes[6] | ((UInt16)Bytes[7] << 8));
+            UInt16 parameterLength = (UInt16)(((UInt16)Bytes[6] << 8) | (UInt16)Bytes[7]);
             // A packet with a payload needs 12 + length + 2 bytes. With length 10 that is 24
             // bytes, and anything shorter is reported TooShort so the caller can wait for more
             // data.
@@ -351,8 +351,8 @@ namespace RALMEDEX.DASLib.Command
         }
 
         /// <summary>
-        /// Each char is cut to its low byte, so characters above 255 lose their high bits. The last
-        /// payload byte is always set to zero, whatever Offset is.
+        /// Each char is cut to its low byte, so characters above 255 lose their high bits. When the
+        /// chars run to the end of the payload, its last byte is set to zero.
         /// </summary>
         public void SetParameter(Int32 Offset, Char[] Value)
         {
@@ -362,7 +362,10 @@ namespace RALMEDEX.DASLib.Command
             }
             // This forces a terminator at the very end of the payload, for strings placed last in
             // it.
-            Parameter[Parameter.Length - 1] = 0; //ensure terminate.
+            if (0 < Value.Length && Offset + Value.Length == Parameter.Length)
+            {
+                Parameter[Parameter.Length - 1] = 0; //ensure terminate.
+            }
         }
 
         public void SetParameter(Int32 Offset, Char Value)

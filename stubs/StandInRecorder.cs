@@ -1,7 +1,7 @@
 // Stand-in for the recorder and its connection: hardware these machines lack. It is not the real
 // device. It answers each command on another thread with a reply that sends the command's payload
-// back, and its settings let a caller choose the reply's status, split it into blocks, report a
-// communication failure, or not answer at all. It computes no checksums.
+// back, and its settings let a caller choose the reply's status, split it into blocks, damage it,
+// report a communication failure, or not answer at all. It computes no checksums.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -54,6 +54,8 @@ namespace RALMEDEX.DASLib.Stubs
 		public CommunicationResult Result { get; set; } = CommunicationResult.ReceivedOK;
 		/// <summary> false: commands are taken and never answered </summary>
 		public bool Answers { get; set; } = true;
+		/// <summary> when set, changes each reply before it is sent, e.g. to cut it short or spoil it </summary>
+		public Func<byte[], byte[]> Damage { get; set; }
 		#endregion settings
 
 		public void Cancel()
@@ -70,11 +72,12 @@ namespace RALMEDEX.DASLib.Stubs
 		{
 			if (Answers)
 			{
-				ThreadPool.QueueUserWorkItem(delegate { Answer(data, callback); });
+				Func<byte[], byte[]> damage = Damage;
+				new Thread(delegate () { Answer(data, callback, damage); }) { IsBackground = true }.Start();
 			}
 		}
 
-		private void Answer(byte[] command, CommunicationCallback callback)
+		private void Answer(byte[] command, CommunicationCallback callback, Func<byte[], byte[]> damage)
 		{
 			if (Result != CommunicationResult.ReceivedOK)
 			{
@@ -82,6 +85,10 @@ namespace RALMEDEX.DASLib.Stubs
 				return;
 			}
 			byte[] reply = ReplyTo(command);
+			if (damage != null)
+			{
+				reply = damage(reply);
+			}
 			int size = BlockSize > 0 ? BlockSize : reply.Length;
 			for (int offset = 0; offset < reply.Length; offset += size)
 			{
@@ -95,18 +102,12 @@ namespace RALMEDEX.DASLib.Stubs
 
 		/// <summary>
 		/// The command's type, command byte, device group, device ID, sequence number and payload,
-		/// with ReplyStatus. The command is read as ToBytes writes it (length and sequence most
-		/// significant byte first), the reply laid out as the packet's byte[] constructor reads it
-		/// (least significant first), with the checksum bytes zero.
+		/// with ReplyStatus, laid out as ToBytes writes it and with the checksum bytes zero.
 		/// </summary>
 		private byte[] ReplyTo(byte[] command)
 		{
 			byte[] reply = (byte[])command.Clone();
 			reply[3] = (byte)ReplyStatus;
-			reply[6] = command[7];
-			reply[7] = command[6];
-			reply[8] = command[9];
-			reply[9] = command[8];
 			Array.Clear(reply, 10, Math.Min(4, reply.Length - 10));
 			return reply;
 		}

@@ -131,6 +131,29 @@ namespace RALMEDEX.DASLib.Tests
 		}
 
 		[Fact]
+		public void ARunAgainReadsOnlyItsOwnReply()
+		{
+			StandInRecorder recorder = Recorder();
+			TestCommand cmd = Command(recorder, 100);
+
+			// the part of a reply that timed out is not joined to the next run's reply
+			recorder.Damage = reply => reply[..5];
+			Assert.Throws<TimeoutException>(() => cmd.SyncExecute());
+			recorder.Damage = null;
+			Assert.Equal(CommandStatus.Success, RunAsync(cmd).Status);
+			recorder.Damage = reply => reply[..5];
+			Assert.Throws<TimeoutException>(() => cmd.SyncExecute());
+			recorder.Damage = null;
+			cmd.SyncExecute();
+			Assert.Equal(cmd.Packet.SequenceNumber, cmd.Reply.SequenceNumber);
+
+			// a reply that is no packet is not taken for the earlier run's reply
+			recorder.Damage = reply => new byte[12];
+			Assert.Throws<Exception>(() => cmd.SyncExecute());
+			Assert.False(recorder.ExecuteIsBusy);
+		}
+
+		[Fact]
 		public void CancelRaisesOrReportsCanceled()
 		{
 			StandInRecorder recorder = Recorder();

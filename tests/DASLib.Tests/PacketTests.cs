@@ -7,18 +7,18 @@ namespace RALMEDEX.DASLib.Tests
 {
 	public class PacketTests
 	{
-		/// <summary> a reply laid out as the byte[] constructor reads it: 16-bit fields low byte first </summary>
+		/// <summary> a reply laid out as ToBytes writes a packet: 16-bit fields high byte first </summary>
 		private static byte[] Reply(byte status, ushort declaredLength, params byte[] payload)
 		{
-			byte[] header = { 0xFA, 3, 0x12, status, 1, 2, (byte)declaredLength, (byte)(declaredLength >> 8), 0x34, 0x12, 0xEB, 0xE1 };
+			byte[] header = { 0xFA, 3, 0x12, status, 1, 2, (byte)(declaredLength >> 8), (byte)declaredLength, 0x12, 0x34, 0xE1, 0xEB };
 			if (payload.Length == 0)
 			{
 				return header;
 			}
 			byte[] bytes = new byte[14 + payload.Length];
 			header.CopyTo(bytes, 0);
-			bytes[12] = 0xC3;
-			bytes[13] = 0x89;
+			bytes[12] = 0x89;
+			bytes[13] = 0xC3;
 			payload.CopyTo(bytes, 14);
 			return bytes;
 		}
@@ -85,6 +85,7 @@ namespace RALMEDEX.DASLib.Tests
 			Assert.Equal(0x01020304, value);
 
 			Assert.Equal(CommandPacketBase.PacketState.OK, packet.VerifyPacket(bytes));
+			Assert.Equal(bytes, packet.ToBytes());
 		}
 
 		[Fact]
@@ -181,7 +182,7 @@ namespace RALMEDEX.DASLib.Tests
 			packet.SetParameter(3, 'C');
 			packet.SetParameter(4, (Byte)'D');
 
-			Assert.Equal(new byte[] { 0x41, 0x42, 0, 0x43, 0x44, 0, 0 }, packet.Parameter);
+			Assert.Equal(new byte[] { 0x41, 0x42, 0, 0x43, 0x44, 0, 0x5A }, packet.Parameter);
 			packet.GetParameter(0, out String first);
 			packet.GetParameter(3, out String second);
 			Assert.Equal("AB", first);
