@@ -109,8 +109,7 @@ namespace RALMEDEX.DASLib.Command
                 {
                     return;
                 }
-                string s = GetFormattedLogEntry(sending);
-                Utilities.Logging.APILogger.LogString(s);
+                Utilities.Logging.APILogger.LogString(GetFormattedLogEntry(sending));
 			}
 			catch (Exception ex)
 			{
@@ -171,22 +170,18 @@ namespace RALMEDEX.DASLib.Command
             // The thread marker records which thread is inside the receive handler; it is reset to
             // -1 on every path that leaves a complete or failed packet, but not on the default
             // path.
-            object tempLock = _debuglock;
-			lock(tempLock)
+			lock(_debuglock)
 			{
-				Int32 this_thread_id = Thread.CurrentThread.ManagedThreadId;
-				current_thread_id = this_thread_id;
+				current_thread_id = Thread.CurrentThread.ManagedThreadId;
 			}
             #endregion thread marker
-
-            Byte[] data = null;
 
             // Incoming bytes are appended to whatever an earlier TooShort call left queued, then
             // the whole accumulated buffer is taken back out, so VerifyPacket always sees the full
             // reply so far.
             EnqueueData(report.Data);
 
-            data = DequeueData(false);
+            Byte[] data = DequeueData(false);
 			// Priority holds the first byte of the reply, or 0 when nothing was received.
 			Byte Priority = 0;
 			if ((data != null) && (data.Length > 0))
@@ -219,8 +214,7 @@ namespace RALMEDEX.DASLib.Command
                 if (IsSynchronous)
 				{
                     #region thread marker
-                    tempLock = _debuglock;
-					lock(tempLock)
+					lock(_debuglock)
 					{
 						current_thread_id = -1;
 					}
@@ -237,8 +231,7 @@ namespace RALMEDEX.DASLib.Command
 					WholePackagePost();
 
                     #region thread marker
-                    tempLock = _debuglock;
-					lock(tempLock)
+					lock(_debuglock)
 					{
 						current_thread_id = -1;
 					}
@@ -249,8 +242,7 @@ namespace RALMEDEX.DASLib.Command
 
             case CommandPacketBase.PacketState.TooShort:
                 #region thread marker
-                tempLock = _debuglock;
-				lock(tempLock)
+				lock(_debuglock)
 				{
 					current_thread_id = -1;
 				}
@@ -265,8 +257,7 @@ namespace RALMEDEX.DASLib.Command
 					recorder.ExecuteIsBusy = false;
 
                     #region thread marker
-                    tempLock = _debuglock;
-					lock(tempLock)
+					lock(_debuglock)
 					{
 						current_thread_id = -1;
 					}
@@ -401,8 +392,7 @@ namespace RALMEDEX.DASLib.Command
 			{
                 // Reads the command's own _status, not ResponseStatus, and like WholePackagePost
                 // needs a StatusLabels entry for the value.
-                string rtString = CommandPacketBase.StatusLabels[(Int32) (_status)] + " (0x" + _status.ToString("X") + ")";
-				return rtString;
+                return CommandPacketBase.StatusLabels[(Int32) (_status)] + " (0x" + _status.ToString("X") + ")";
 			}
 		}
 
@@ -486,7 +476,7 @@ namespace RALMEDEX.DASLib.Command
 		#region peer run funcs
 
 		/// <summary>
-		/// base callback function - always send to base function first for command data constuction. Derived class calls functions when done and/or decides what to do next (keep wait90 for more data?)
+		/// base callback function - always send to base function first for command data constuction. Derived class calls functions when done and/or decides what to do next (keep waiting for more data?)
 		/// </summary>
 		/// <returns>returns true if waiting for more data, false otherwise</returns>
 		protected virtual bool ExecuteCallback(ICommunicationReport report)
@@ -555,8 +545,7 @@ namespace RALMEDEX.DASLib.Command
 
 				if (recorder.ProtocolVersion < MinimumProtocolVersion)
 				{
-					string tempstr = DASResource.Strings.Slice_CommandBase_SyncExecute_Err6;
-					throw new Exception(tempstr);
+					throw new Exception(DASResource.Strings.Slice_CommandBase_SyncExecute_Err6);
 				}
 				if (recorder.IsCanceled())
 				{
@@ -832,8 +821,7 @@ namespace RALMEDEX.DASLib.Command
 					ResponseToString(ref lines);
 				}
 			}
-			string s = FormatLogEntry(lines, bSending);
-			return s;
+			return FormatLogEntry(lines, bSending);
 		}
 
 		/// <summary>
