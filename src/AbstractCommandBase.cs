@@ -588,21 +588,17 @@ namespace RALMEDEX.DASLib.Command
 				int checkIOTimeOut = IO_Timeout;
 				// -1 means wait without limit and is passed through unchanged; otherwise the wait
 				// is three times the IO timeout, e.g. 120000 ms gives 360000 ms.
-				if( IO_Timeout != -1 )
+				if( IO_Timeout != Timeout.Infinite )
 				{
 					checkIOTimeOut = IO_Timeout * 3;	
 				}
 				try
 				{
-					if (WaitWithCondition.Wait(SyncEvent, checkIOTimeOut, 
+					if (!WaitWithCondition.Wait(SyncEvent, checkIOTimeOut, 
 						delegate 
 						{
 							return recorder.IsCanceled();
 						}))
-					{
-
-					}
-					else
 					{
 						// Timeout
 						this.LogString("SyncExecute: timeout");
