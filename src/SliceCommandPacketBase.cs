@@ -77,7 +77,7 @@ namespace RALMEDEX.DASLib.Command
                     {
                         // Byte 14 is where the payload begins: 12 header bytes, then the 2-byte
                         // payload checksum at 12 and 13.
-                        Buffer.BlockCopy(Bytes, 14, Parameter, 0, ParameterLength);
+                        Buffer.BlockCopy(Bytes, HEADER_SIZE_BYTES + DATA_CRC_SIZE_BYTES, Parameter, 0, ParameterLength);
                         ParameterCRC = (UInt16)(((UInt16)Bytes[HEADER_SIZE_BYTES] << 8) | (UInt16)Bytes[HEADER_SIZE_BYTES + 1]);
                     }
                 }
@@ -91,13 +91,13 @@ namespace RALMEDEX.DASLib.Command
         {
             if (null == Bytes) return PacketState.Unknown;
             if (Bytes.Length < HEADER_SIZE_BYTES) return PacketState.TooShort;
-            if (Bytes[0] != MAGIC_BYTE) return PacketState.Unknown;
-            CommandPacketBase.CommandType type = (CommandPacketBase.CommandType)ConvertByteToCommandType(Bytes[1]);
-            Byte command = Bytes[2];
-            CommandPacketBase.CommandStatus status = (CommandPacketBase.CommandStatus)Bytes[3];
-            Byte deviceGroup = Bytes[4];
-            Byte deviceID = Bytes[5];
-            UInt16 parameterLength = (UInt16)(((UInt16)Bytes[6] << 8) | (UInt16)Bytes[7]);
+            if (Bytes[MagicBytePosition] != MAGIC_BYTE) return PacketState.Unknown;
+            CommandPacketBase.CommandType type = (CommandPacketBase.CommandType)ConvertByteToCommandType(Bytes[TypePosition]);
+            Byte command = Bytes[CommandPosition];
+            CommandPacketBase.CommandStatus status = (CommandPacketBase.CommandStatus)Bytes[StatusPosition];
+            Byte deviceGroup = Bytes[DeviceGroupPosition];
+            Byte deviceID = Bytes[DeviceIDPosition];
+            UInt16 parameterLength = (UInt16)(((UInt16)Bytes[ParameterLengthPosition] << 8) | (UInt16)Bytes[ParameterLengthPosition + 1]);
             // A packet with a payload needs 12 + length + 2 bytes. With length 10 that is 24
             // bytes, and anything shorter is reported TooShort so the caller can wait for more
             // data.
