@@ -64,9 +64,9 @@ namespace RALMEDEX.DASLib.Command
                     Status = (CommandPacketBase.CommandStatus)Bytes[StatusPosition];
                     DeviceGroup = Bytes[DeviceGroupPosition];
                     DeviceID = Bytes[DeviceIDPosition];
-                    ParameterLength = (UInt16)(((UInt16)Bytes[ParameterLengthPosition] << 8) | (UInt16)Bytes[ParameterLengthPosition + 1]);
-                    SequenceNumber = (UInt16)(((UInt16)Bytes[SequenceNumberPosition] << 8) | (UInt16)Bytes[SequenceNumberPosition + 1]);
-                    HeaderCRC = (UInt16)(((UInt16)Bytes[HeaderCRCPosition] << 8) | (UInt16)Bytes[HeaderCRCPosition + 1]);
+                    ParameterLength = (UInt16)((Bytes[ParameterLengthPosition] << 8) | Bytes[ParameterLengthPosition + 1]);
+                    SequenceNumber = (UInt16)((Bytes[SequenceNumberPosition] << 8) | Bytes[SequenceNumberPosition + 1]);
+                    HeaderCRC = (UInt16)((Bytes[HeaderCRCPosition] << 8) | Bytes[HeaderCRCPosition + 1]);
                     // This is sized from the declared header length even when the buffer turns out
                     // too short to fill it.
                     Parameter = new Byte[ParameterLength];
@@ -78,7 +78,7 @@ namespace RALMEDEX.DASLib.Command
                         // Byte 14 is where the payload begins: 12 header bytes, then the 2-byte
                         // payload checksum at 12 and 13.
                         Buffer.BlockCopy(Bytes, HEADER_SIZE_BYTES + DATA_CRC_SIZE_BYTES, Parameter, 0, ParameterLength);
-                        ParameterCRC = (UInt16)(((UInt16)Bytes[HEADER_SIZE_BYTES] << 8) | (UInt16)Bytes[HEADER_SIZE_BYTES + 1]);
+                        ParameterCRC = (UInt16)((Bytes[HEADER_SIZE_BYTES] << 8) | Bytes[HEADER_SIZE_BYTES + 1]);
                     }
                 }
             }
@@ -97,7 +97,7 @@ namespace RALMEDEX.DASLib.Command
             CommandPacketBase.CommandStatus status = (CommandPacketBase.CommandStatus)Bytes[StatusPosition];
             Byte deviceGroup = Bytes[DeviceGroupPosition];
             Byte deviceID = Bytes[DeviceIDPosition];
-            UInt16 parameterLength = (UInt16)(((UInt16)Bytes[ParameterLengthPosition] << 8) | (UInt16)Bytes[ParameterLengthPosition + 1]);
+            UInt16 parameterLength = (UInt16)((Bytes[ParameterLengthPosition] << 8) | Bytes[ParameterLengthPosition + 1]);
             // A packet with a payload needs 12 + length + 2 bytes. With length 10 that is 24
             // bytes, and anything shorter is reported TooShort so the caller can wait for more
             // data.
@@ -118,13 +118,13 @@ namespace RALMEDEX.DASLib.Command
             // Both checksums start from 0xffff and are fed one byte at a time, in the same order
             // the bytes appear in the header.
             this.HeaderCRC = 0xffff;
-            HeaderCRC = Utility.Utility.Math_DoCRCCCITTStep((UInt16)MAGIC_BYTE, HeaderCRC);
+            HeaderCRC = Utility.Utility.Math_DoCRCCCITTStep(MAGIC_BYTE, HeaderCRC);
 
             HeaderCRC = Utility.Utility.Math_DoCRCCCITTStep((UInt16)(Byte)Type, HeaderCRC);
-            HeaderCRC = Utility.Utility.Math_DoCRCCCITTStep((UInt16)GetCommand(), HeaderCRC);
+            HeaderCRC = Utility.Utility.Math_DoCRCCCITTStep(GetCommand(), HeaderCRC);
             HeaderCRC = Utility.Utility.Math_DoCRCCCITTStep((UInt16)Status, HeaderCRC);
-            HeaderCRC = Utility.Utility.Math_DoCRCCCITTStep((UInt16)DeviceGroup, HeaderCRC);
-            HeaderCRC = Utility.Utility.Math_DoCRCCCITTStep((UInt16)DeviceID, HeaderCRC);
+            HeaderCRC = Utility.Utility.Math_DoCRCCCITTStep(DeviceGroup, HeaderCRC);
+            HeaderCRC = Utility.Utility.Math_DoCRCCCITTStep(DeviceID, HeaderCRC);
             // The length is fed low byte first, then high byte. That order must match whatever the
             // receiver checks against.
             HeaderCRC = Utility.Utility.Math_DoCRCCCITTStep((UInt16)(Parameter.Length & 0xff), HeaderCRC);
@@ -138,7 +138,7 @@ namespace RALMEDEX.DASLib.Command
             {
                 for (int i = 0; i < Parameter.Length; i++)
                 {
-                    ParameterCRC = Utility.Utility.Math_DoCRCCCITTStep((UInt16)Parameter[i], ParameterCRC);
+                    ParameterCRC = Utility.Utility.Math_DoCRCCCITTStep(Parameter[i], ParameterCRC);
                 }
             }
         }
@@ -387,14 +387,14 @@ namespace RALMEDEX.DASLib.Command
             // Wire length is 12 header bytes, plus the payload and its 2-byte checksum only when
             // the payload is non-empty. A 5-byte payload gives 12 + 5 + 2 = 19 bytes; an empty
             // payload gives exactly 12.
-            Byte[] ToReturn = new Byte[(Int32)(HEADER_SIZE_BYTES + (Parameter.Length) + (Parameter.Length != 0 ? DATA_CRC_SIZE_BYTES : 0))];
+            Byte[] ToReturn = new Byte[HEADER_SIZE_BYTES + (Parameter.Length) + (Parameter.Length != 0 ? DATA_CRC_SIZE_BYTES : 0)];
 
             ToReturn[MagicBytePosition] = MAGIC_BYTE;
             ToReturn[TypePosition] = (Byte)Type;
             ToReturn[CommandPosition] = GetCommand();
             ToReturn[StatusPosition] = (Byte)Status;
-            ToReturn[DeviceGroupPosition] = (Byte)DeviceGroup;
-            ToReturn[DeviceIDPosition] = (Byte)DeviceID;
+            ToReturn[DeviceGroupPosition] = DeviceGroup;
+            ToReturn[DeviceIDPosition] = DeviceID;
             ToReturn[ParameterLengthPosition] = (Byte)((Parameter.Length & 0xff00) >> 8); //parameter length, size is 2 bytes and is in network byte order
             ToReturn[ParameterLengthPosition + 1] = (Byte)(Parameter.Length & 0x00ff);
             ToReturn[SequenceNumberPosition] = (Byte)((SequenceNumber & 0xff00) >> 8); //sequence number, size is 2 bytes and is in network byte order
